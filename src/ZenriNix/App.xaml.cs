@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using ZenriNix.Views;
 using Resources;
-using Controls = System.Windows.Controls;
+using WpfControls = System.Windows.Controls;
 
 namespace ZenriNix;
 
@@ -86,7 +86,7 @@ public class App : Application, IStyleConnector
             return;
         }
 
-        Controls.CheckBox? chk = sender is Controls.Border { TemplatedParent: Controls.CheckBox cb } ? cb : null;
+        WpfControls.CheckBox? chk = sender is WpfControls.Border { TemplatedParent: WpfControls.CheckBox cb } ? cb : null;
         if (chk == null)
         {
             return;
@@ -162,7 +162,7 @@ public class App : Application, IStyleConnector
 
         if (connectionId == 1)
         {
-            ((Controls.Border)target).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.TweakCheckBoxChrome_PreviewMouseLeftButtonDown);
+            ((WpfControls.Border)target).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.TweakCheckBoxChrome_PreviewMouseLeftButtonDown);
         }
 
         #pragma warning restore CS8631

@@ -109,9 +109,7 @@ public static class TierAccessVerification
             Fail("FPS Boost bundle", "Should not grant Advanced bundle");
 
         var pingOnly = CreateAuthWithRoles(DiscordAuthConfig.PingReducerRoleId);
-        // "Comp Network.bat" matches Ping Reducer, yet the check expects it blocked for a Ping
-        // Reducer holder.
-        if (!TierAccessService.CanAccessTweak(pingOnly, "Comp Network.bat"))
+        if (!TierAccessService.CanAccessTweak(pingOnly, "Comp Windows Boost.reg"))
             Pass("Ping Reducer alone does not unlock Advanced bundle");
         else
             Fail("Ping Reducer bundle", "Should not grant Advanced comp tweaks");

@@ -23,7 +23,7 @@ public sealed class DiscordAuthService
     /// The authorization-code flow in the browser. False when the callback gives no code or a call
     /// to Discord fails.
     /// </summary>
-    public async Task<bool> SignInAsync(CancellationToken cancellationToken = default)
+    public async Task<bool> SignInAsync()
     {
         var state = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
         var redirectUri = $"http://localhost:{DiscordAuthConfig.RedirectPort}{StringTable.GetString452()}";
@@ -31,7 +31,7 @@ public sealed class DiscordAuthService
             + $"&client_id={Uri.EscapeDataString(DiscordAuthConfig.ClientId)}"
             + $"&scope={Uri.EscapeDataString("identify guilds.members.read")}"
             + $"&state={state}&redirect_uri={Uri.EscapeDataString(redirectUri)}";
-        var code = await LoopbackCallback.WaitForCallbackAsync(authorizeUrl, state, DiscordAuthConfig.RedirectPort, cancellationToken).ConfigureAwait(false);
+        var code = await LoopbackCallback.WaitForCallbackAsync(authorizeUrl, state, DiscordAuthConfig.RedirectPort).ConfigureAwait(false);
         if (string.IsNullOrWhiteSpace(code))
             return false;
 
@@ -44,14 +44,14 @@ public sealed class DiscordAuthService
         });
         try
         {
-            using var response = await Http.PostAsync($"{DiscordAuthConfig.ApiBaseUrl}/oauth2/token", form, cancellationToken).ConfigureAwait(false);
+            using var response = await Http.PostAsync($"{DiscordAuthConfig.ApiBaseUrl}/oauth2/token", form).ConfigureAwait(false);
             if (!response.IsSuccessStatusCode)
                 return false;
-            using var token = JsonDocument.Parse(await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false));
+            using var token = JsonDocument.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
             var session = new AuthSession
             {
                 AccessToken = token.RootElement.GetProperty("access_token").GetString(),
-                RefreshToken = token.RootElement.TryGetProperty("refresh_token", out var refresh) ? refresh.GetString() : null,
+                RefreshToken = token.RootElement.GetProperty("refresh_token").GetString(),
                 AccessTokenExpiresAt = DateTimeOffset.UtcNow.AddSeconds(token.RootElement.GetProperty("expires_in").GetInt32()),
             };
             return await LoadMemberAsync(session).ConfigureAwait(false);

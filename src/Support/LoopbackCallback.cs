@@ -58,7 +58,9 @@ internal static class LoopbackCallback
         {
             return await WaitForCallbackAsync(authorizeUrl, expectedState, cancellationToken, async (CancellationToken token) =>
             {
-                using TcpClient client = await listener.AcceptTcpClientAsync(token).ConfigureAwait(false);
+                // The stream owns the client's socket. The responder closes it after writing, or it is
+                // closed here when the request cannot be read.
+                TcpClient client = await listener.AcceptTcpClientAsync(token).ConfigureAwait(false);
                 NetworkStream stream = client.GetStream();
                 try
                 {
@@ -92,9 +94,10 @@ internal static class LoopbackCallback
                     Func<bool, string?, Task> writeResponse = (success, message) => WriteTcpListenerResponse(stream, success, message);
                     return (path, queryString, writeResponse);
                 }
-                finally
+                catch
                 {
                     await stream.DisposeAsync();
+                    throw;
                 }
             }).ConfigureAwait(false);
         }
@@ -194,6 +197,7 @@ internal static class LoopbackCallback
         await stream.WriteAsync(headerBytes).ConfigureAwait(false);
         await stream.WriteAsync(buffer).ConfigureAwait(false);
         await stream.FlushAsync().ConfigureAwait(false);
+        stream.Close();
     }
 
     private static byte[] BuildHtmlPayload(bool success, string? message)

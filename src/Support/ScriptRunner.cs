@@ -85,9 +85,10 @@ internal static class ScriptRunner
             // replaced.
             _ = builder.AppendLine($"{StringTable.GetString339()}{EscapeBatchArgument(script)}{StringTable.GetString340()}0{StringTable.GetString22()}1"); } var batchPath = AppDataPaths.CreateTempFilePath(); File.WriteAllText(batchPath, builder.ToString(), Encoding.ASCII); return batchPath; }
     /// <summary>
-    /// A command line without a space is quoted whole. One with a space is passed exactly as built.
+    /// A command line without a space is quoted whole, unless it is quoted already. One with a space
+    /// is passed exactly as built.
     /// </summary>
-    private static int RunDirect(string commandLine) { var command = commandLine.Contains(' ') ? commandLine : Quote(commandLine); return Start(null, command); }
+    private static int RunDirect(string commandLine) { var command = commandLine.Contains(' ') || commandLine.StartsWith(StringTable.GetString344(), StringComparison.Ordinal) ? commandLine : Quote(commandLine); return Start(null, command); }
     private static int StartElevated(string scriptPath)
     {
         // The shell must be used because Verb only applies with UseShellExecute. The returned code

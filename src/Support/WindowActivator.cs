@@ -14,8 +14,8 @@ internal static class WindowActivator
     /// The WPF state is restored first, so the native calls act on a visible, non-minimized window.
     /// </summary>
     public static void ActivateWindow(Window window) { window.Visibility = Visibility.Visible;window.WindowState = WindowState.Normal;window.ShowInTaskbar = true;window.Activate();
-        // Until the window is loaded, native activation is deferred to SourceInitialized.
-        if (window.IsLoaded) { Activate(new WindowInteropHelper(window).Handle); return; }
+        // Until the native window exists, native activation is deferred to SourceInitialized.
+        var handle = new WindowInteropHelper(window).Handle; if (handle != nint.Zero) { Activate(handle); return; }
         window.SourceInitialized += OnSourceInitialized;
     }
     private static void OnSourceInitialized(object? sender, EventArgs _) { if (sender is not Window window) { return; }

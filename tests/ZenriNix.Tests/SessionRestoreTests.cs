@@ -1,3 +1,6 @@
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using ZenriNix.Infrastructure;
 using ZenriNix.Services;
 using ZenriNix.Stubs;
@@ -80,5 +83,26 @@ public class SessionRestoreTests : IDisposable
         Directory.CreateDirectory(_dataHome);
         await provider.InitializeAsync();
         Assert.False(provider.GetSession().IsAuthenticated);
+    }
+
+    [Fact]
+    public async Task Sign_in_callback_over_raw_tcp_answers_the_browser()
+    {
+        // The raw TCP listener is the fallback when HttpListener cannot start, which it always can
+        // here, so it is called directly. "true" stands in for the browser that opens the URL.
+        var wait = typeof(DiscordAuthService).Assembly.GetType("Support.LoopbackCallback")!
+            .GetMethod("WaitForTcpListenerAsync", BindingFlags.NonPublic | BindingFlags.Static)!;
+        using var cancel = new CancellationTokenSource();
+        var callback = (Task<string?>)wait.Invoke(null, ["true", "state", DiscordAuthConfig.RedirectPort, cancel.Token])!;
+
+        using (var browser = new TcpClient())
+        {
+            await browser.ConnectAsync("127.0.0.1", DiscordAuthConfig.RedirectPort);
+            await browser.GetStream().WriteAsync(Encoding.ASCII.GetBytes("GET /favicon.ico HTTP/1.1\r\nHost: localhost\r\n\r\n"));
+            Assert.StartsWith("HTTP/1.1 400", await new StreamReader(browser.GetStream()).ReadToEndAsync());
+        }
+
+        cancel.Cancel();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => callback);
     }
 }

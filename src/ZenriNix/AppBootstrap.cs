@@ -1,7 +1,4 @@
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using System.Windows;
-using System.Windows.Markup;
 using ZenriNix.Views;
 using Resources;
 using Support;

@@ -70,10 +70,9 @@ internal static class LoopbackCallback
                     string? requestLine = await reader.ReadLineAsync(token).ConfigureAwait(false);
 
                     // Read and discard headers up until empty line
-                    string? line;
                     // The loop stops at the blank line that ends the headers, or when
                     // ReadLineAsync returns null at end of stream.
-                    while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync(token).ConfigureAwait(false)))
+                    while (!string.IsNullOrEmpty(await reader.ReadLineAsync(token).ConfigureAwait(false)))
                     {
                     }
 

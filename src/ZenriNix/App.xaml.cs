@@ -84,8 +84,7 @@ public class App : Application, IStyleConnector
             return;
         }
 
-        WpfControls.CheckBox? chk = sender is WpfControls.Border { TemplatedParent: WpfControls.CheckBox cb } ? cb : null;
-        if (chk == null)
+        if (sender is not WpfControls.Border { TemplatedParent: WpfControls.CheckBox chk })
         {
             return;
         }
@@ -104,10 +103,9 @@ public class App : Application, IStyleConnector
 
         Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, new Action(() =>
         {
-            Window? owner = Current.MainWindow;
             TweakDetailsWindow w = new(chk)
             {
-                Owner = owner,
+                Owner = Current.MainWindow,
             };
             _ = w.ShowDialog();
         }));

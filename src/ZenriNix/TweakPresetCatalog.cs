@@ -123,7 +123,7 @@ internal static class TweakPresetCatalog
     {
         // Product presets come from resource names, not fixed lists, so any new resource whose
         // name matches the product's keywords joins the preset.
-        var names = TweakService.TweakResourceNamesPublic()
+        return TweakService.TweakResourceNamesPublic()
             .Where(n =>
             {
                 var lower = n.ToLowerInvariant();
@@ -133,6 +133,5 @@ internal static class TweakPresetCatalog
             .Where(n => TierAccessService.MatchesProductTier(n, product))
             .OrderBy(n => n, StringComparer.OrdinalIgnoreCase)
             .ToList();
-        return names;
     }
 }

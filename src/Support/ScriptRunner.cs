@@ -113,7 +113,7 @@ internal static class ScriptRunner
     private static string Quote(string value) => StringTable.GetString344() + value + StringTable.GetString344();
     private static string EscapeBatchArgument(string value) => value.Replace(StringTable.GetString344(), StringTable.GetString345());
     private static string SystemPath(string name) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), name);
-    private static bool IsCmdShell(string command)=> string.Equals(command, StringTable.GetString323(), StringComparison.OrdinalIgnoreCase) || string.Equals(command, StringTable.GetString322(), StringComparison.OrdinalIgnoreCase);
+    private static bool IsCmdShell(string shell)=> string.Equals(shell, StringTable.GetString323(), StringComparison.OrdinalIgnoreCase) || string.Equals(shell, StringTable.GetString322(), StringComparison.OrdinalIgnoreCase);
     /// <summary>
     /// Deletion errors are swallowed so cleanup never replaces the script's result or exception.
     /// </summary>
